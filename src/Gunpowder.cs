@@ -164,8 +164,8 @@ public class Gunpowder : MonoBehaviour
             else
             {
                 runNextSpec();
-                updateSpecResults();
                 yield return this.StartCoroutine_Auto(runSimulations());
+                updateSpecResults();
                 resetScene();
             }
         }
@@ -201,7 +201,7 @@ public class Gunpowder : MonoBehaviour
         UnityEngine.Debug.Log((object)"Running Gunpowder specs...");
         run();
         specCount = checked (((int)(specCount)) + ((UnityScript.Lang.Array)specsToRun).length);
-        if (((int)(specCount)) == 0)
+        if (((UnityScript.Lang.Array)specsToRun).length == 0)
         {
             specsFinished = true;
         }
@@ -235,16 +235,16 @@ public class Gunpowder : MonoBehaviour
             RuntimeServices.InvokeCallable(after, new object[]{});
             UnityRuntimeServices.Update(afters, after);
         }
-
+    }
+    
+    public virtual void updateSpecResults()
+    {
         while (((UnityScript.Lang.Array)failedExpectations).length != 0)
         {
             object message = ((UnityScript.Lang.Array)failedExpectations).Pop();
             UnityEngine.Debug.LogError((object)message);
         }
-    }
-    
-    public virtual void updateSpecResults()
-    {
+
         if (((bool)failedExpectation))
         {
             failCount = checked (((int)(failCount)) + 1);

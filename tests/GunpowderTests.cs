@@ -58,4 +58,28 @@ public class GunpowderTests
         Assert.Equal(new[] { "Running Gunpowder specs...", "spawns", "aims", "fires", "PASS: 3 specs, 0 failures, 0 pending, 0.25 secs." }, Lines(log));
         Assert.Equal("", errors);
     }
+
+    [Fact]
+    public void ReportsFailuresWithTheirContextAndCountsFailedSpecs()
+    {
+        var (log, errors) = Run(s => s.describe("Player", Do(() =>
+        {
+            s.context("when hit", Do(() => s.it("falls", Do(() => s.expect(1).toEqual(2)))));
+            s.it("moves", Do(() => s.move("forward", 500, Do(() => s.expect(Gunpowder.Input.GetAxis("Horizontal")).toEqual(5)))));
+        })));
+        Assert.Equal(new[] { "Player > when hit > falls > expected 1 to equal 2", "Player > moves > expected 0 to equal 5" }, Lines(errors));
+        Assert.EndsWith("FAIL: 2 specs, 2 failures, 0 pending, 0.5 secs.\n", log);
+    }
+
+    [Fact]
+    public void CountsPendingSpecsWithoutRunningThem()
+    {
+        var (log, errors) = Run(s => s.describe("Player", Do(() =>
+        {
+            s.xit("jumps", Do(() => s.expect(1).toEqual(2)));
+            s.it("flies");
+        })));
+        Assert.Equal(new[] { "Running Gunpowder specs...", "PASS: 2 specs, 0 failures, 2 pending, 0 secs." }, Lines(log));
+        Assert.Equal("", errors);
+    }
 }
