@@ -16,7 +16,7 @@ public class Wrapper
     {
         float value = (float)0;
         float result;
-        if (!RuntimeServices.EqualityOperator(Gunpowder.currentSimulation, new Boo.Lang.Hash()))
+        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
         {
             object direction = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["direction"];
             if (RuntimeServices.EqualityOperator(direction, "forward") && RuntimeServices.EqualityOperator(axis, "Vertical"))
@@ -54,7 +54,7 @@ public class Wrapper
     public virtual bool GetButton(object buttonName)
     {
         bool result;
-        if (!RuntimeServices.EqualityOperator(Gunpowder.currentSimulation, new Boo.Lang.Hash()))
+        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
         {
             object button = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["button"];
             if (RuntimeServices.EqualityOperator(button, buttonName))
@@ -82,7 +82,7 @@ public class Wrapper
     public virtual object GetKey(object keyName)
     {
         object result;
-        if (!RuntimeServices.EqualityOperator(Gunpowder.currentSimulation, new Boo.Lang.Hash()))
+        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
         {
             object key = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["key"];
             result = ((RuntimeServices.EqualityOperator(key, keyName)) ? 1 : 0) != 0;

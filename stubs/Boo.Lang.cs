@@ -27,12 +27,6 @@ namespace Boo.Lang.Runtime
         {
             if (lhs == null || rhs == null) return lhs == rhs;
             if (IsNumber(lhs) && IsNumber(rhs)) return Convert.ToDouble(lhs) == Convert.ToDouble(rhs);
-            if (lhs is Hash a && rhs is Hash b)
-            {
-                foreach (DictionaryEntry entry in a)
-                    if (!b.ContainsKey(entry.Key) || !EqualityOperator(entry.Value, b[entry.Key])) return false;
-                return a.Count == b.Count;
-            }
             return lhs.Equals(rhs);
         }
 
