@@ -95,12 +95,12 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void beforeEach(object func)
     {
-        ((UnityScript.Lang.Array)beforesToRun).Push(func);
+        beforesToRun.Push(func);
     }
     
     public virtual void afterEach(object func)
     {
-        ((UnityScript.Lang.Array)aftersToRun).Push(func);
+        aftersToRun.Push(func);
     }
     
     public virtual void context(object name, object func)
@@ -110,9 +110,9 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void describe(object name, object func)
     {
-        ((UnityScript.Lang.Array)specMessageContext).Push(name);
+        specMessageContext.Push(name);
         runTestPreparatorsAround(func);
-        ((UnityScript.Lang.Array)specMessageContext).Pop();
+        specMessageContext.Pop();
     }
     
     public virtual Matcher expect(object actual)
@@ -124,7 +124,7 @@ public class Gunpowder : MonoBehaviour
     {
         var hash = new Boo.Lang.Hash();
         hash.Add("showErrors", false);
-        return new Matcher(actual, (object)hash);
+        return new Matcher(actual, hash);
     }
     
     public virtual void xit(object name, object func)
@@ -134,8 +134,8 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void it(object name)
     {
-        specCount = checked (((int)(specCount)) + 1);
-        pendingCount = checked (((int)(pendingCount)) + 1);
+        specCount = checked (specCount + 1);
+        pendingCount = checked (pendingCount + 1);
     }
     
     public virtual void it(object name, object func)
@@ -145,7 +145,7 @@ public class Gunpowder : MonoBehaviour
         spec.Add("afters", new UnityScript.Lang.Array((System.Collections.IEnumerable)aftersToRun));
         spec.Add("spec", func);
         spec.Add("context", buildContextString(name));
-        ((UnityScript.Lang.Array)specsToRun).Push((object)spec);
+        specsToRun.Push(spec);
     }
     
     public virtual void run()
@@ -155,9 +155,9 @@ public class Gunpowder : MonoBehaviour
 
     public virtual IEnumerator Start()
     {
-        if (!((bool)specsFinished))
+        if (!specsFinished)
         {
-            if (((UnityScript.Lang.Array)specsToRun).length == 0)
+            if (specsToRun.length == 0)
             {
                 beginSpecs();
             }
@@ -171,22 +171,22 @@ public class Gunpowder : MonoBehaviour
         }
         else
         {
-            UnityEngine.Debug.Log((object)specResults());
+            UnityEngine.Debug.Log(specResults());
         }
     }
     
     public virtual System.Collections.IEnumerator runSimulations()
     {
-        while (((UnityScript.Lang.Array)simulationsToRun).length != 0)
+        while (simulationsToRun.length != 0)
         {
-            object simulation = ((UnityScript.Lang.Array)simulationsToRun).Shift();
+            object simulation = simulationsToRun.Shift();
             if (!(simulation is Boo.Lang.Hash))
             {
                 simulation = RuntimeServices.Coerce(simulation, typeof(Boo.Lang.Hash));
             }
             currentSimulation = ((Boo.Lang.Hash)(simulation));
-            yield return new UnityEngine.WaitForSeconds((float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", ((System.Collections.Hashtable)(currentSimulation))["milliseconds"], 1000f)));
-            RuntimeServices.InvokeCallable(((System.Collections.Hashtable)(currentSimulation))["callback"], new object[]{});
+            yield return new UnityEngine.WaitForSeconds(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", currentSimulation["milliseconds"], 1000f)));
+            RuntimeServices.InvokeCallable(currentSimulation["callback"], new object[]{});
             currentSimulation = new Boo.Lang.Hash();
         }
     }
@@ -198,10 +198,10 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void beginSpecs()
     {
-        UnityEngine.Debug.Log((object)"Running Gunpowder specs...");
+        UnityEngine.Debug.Log("Running Gunpowder specs...");
         run();
-        specCount = checked (((int)(specCount)) + ((UnityScript.Lang.Array)specsToRun).length);
-        if (((UnityScript.Lang.Array)specsToRun).length == 0)
+        specCount = checked (specCount + specsToRun.length);
+        if (specsToRun.length == 0)
         {
             specsFinished = true;
         }
@@ -210,8 +210,8 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void runNextSpec()
     {
-        object spec = ((UnityScript.Lang.Array)specsToRun).Shift();
-        if (((UnityScript.Lang.Array)specsToRun).length == 0)
+        object spec = specsToRun.Shift();
+        if (specsToRun.length == 0)
         {
             specsFinished = true;
         }
@@ -239,15 +239,15 @@ public class Gunpowder : MonoBehaviour
     
     public virtual void updateSpecResults()
     {
-        while (((UnityScript.Lang.Array)failedExpectations).length != 0)
+        while (failedExpectations.length != 0)
         {
-            object message = ((UnityScript.Lang.Array)failedExpectations).Pop();
-            UnityEngine.Debug.LogError((object)message);
+            object message = failedExpectations.Pop();
+            UnityEngine.Debug.LogError(message);
         }
 
-        if (((bool)failedExpectation))
+        if (failedExpectation)
         {
-            failCount = checked (((int)(failCount)) + 1);
+            failCount = checked (failCount + 1);
             failedExpectation = false;
         }
     }
@@ -256,9 +256,9 @@ public class Gunpowder : MonoBehaviour
     public virtual object buildContextString(object name)
     {
         string context = string.Empty;
-        for (int i = 0; i < ((UnityScript.Lang.Array)specMessageContext).length; i = checked (i + 1))
+        for (int i = 0; i < specMessageContext.length; i = checked (i + 1))
         {
-            object next = RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((string)(context)), RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(((UnityScript.Lang.Array)specMessageContext)[i])), (object)" > "));
+            object next = RuntimeServices.InvokeBinaryOperator("op_Addition", context, RuntimeServices.InvokeBinaryOperator("op_Addition", specMessageContext[i], " > "));
             if (!(next is string))
             {
                 next = RuntimeServices.Coerce(next, typeof(string));
@@ -266,33 +266,33 @@ public class Gunpowder : MonoBehaviour
             context = ((string)(next));
         }
 
-        return RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((string)(context)), (object)((object)(name)));
+        return RuntimeServices.InvokeBinaryOperator("op_Addition", context, name);
     }
     
     public virtual void runTestPreparatorsAround(object func)
     {
-        int beforeCount = ((UnityScript.Lang.Array)beforesToRun).length;
-        int afterCount = ((UnityScript.Lang.Array)aftersToRun).length;
+        int beforeCount = beforesToRun.length;
+        int afterCount = aftersToRun.length;
         RuntimeServices.InvokeCallable(func, new object[]{});
-        int newBeforeCount = ((UnityScript.Lang.Array)beforesToRun).length;
-        int newAfterCount = ((UnityScript.Lang.Array)aftersToRun).length;
+        int newBeforeCount = beforesToRun.length;
+        int newAfterCount = aftersToRun.length;
         object index = null;
         for (index = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", index, (object)checked (newBeforeCount - beforeCount))); index = RuntimeServices.InvokeBinaryOperator("op_Addition", index, (object)1))
         {
-            ((UnityScript.Lang.Array)beforesToRun).Pop();
+            beforesToRun.Pop();
         }
 
         index = 0;
         for (; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", index, (object)checked (newAfterCount - afterCount))); index = RuntimeServices.InvokeBinaryOperator("op_Addition", index, (object)1))
         {
-            ((UnityScript.Lang.Array)aftersToRun).Pop();
+            aftersToRun.Pop();
         }
     }
     
     public virtual string specResults()
     {
         string result;
-        if (((int)(failCount)) > 0)
+        if (failCount > 0)
         {
             result = "FAIL: ";
         }
@@ -301,7 +301,7 @@ public class Gunpowder : MonoBehaviour
             result = "PASS: ";
         }
         
-        return Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(result, (object)(specCount)), " specs, "), (object)(failCount)), " failures, "), (object)(pendingCount)), " pending, "), (object)(UnityEngine.Time.time)), " secs.");
+        return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(result, specCount), " specs, "), failCount), " failures, "), pendingCount), " pending, "), UnityEngine.Time.time), " secs.");
     }
     
     public virtual void Main()
