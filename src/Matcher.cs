@@ -62,7 +62,7 @@ public class Matcher
         if (RuntimeServices.ToBool(_showErrors))
         {
             Gunpowder.failedExpectation = true;
-            ((UnityScript.Lang.Array)Gunpowder.failedExpectations).Push(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(Gunpowder.currentSpecContext)), (object)" > "), (object)((object)(message))));
+            Gunpowder.failedExpectations.Push(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", Gunpowder.currentSpecContext, " > "), message));
         }
 
         _failed = true;
@@ -81,12 +81,12 @@ public class Matcher
         {
             if (exists)
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" not to exist")));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " not to exist"));
             }
         }
         else if (!exists)
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" to exist")));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " to exist"));
         }
 
         return this;
@@ -98,12 +98,12 @@ public class Matcher
         {
             if (RuntimeServices.EqualityOperator(_actual, true))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" not to be truthy")));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " not to be truthy"));
             }
         }
         else if (!RuntimeServices.EqualityOperator(_actual, true))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" to be truthy")));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " to be truthy"));
         }
         
         return this;
@@ -115,12 +115,12 @@ public class Matcher
         {
             if (RuntimeServices.EqualityOperator(_actual, false))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" not to be falsy")));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " not to be falsy"));
             }
         }
         else if (!RuntimeServices.EqualityOperator(_actual, false))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" to be falsy")));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " to be falsy"));
         }
         
         return this;
@@ -132,12 +132,12 @@ public class Matcher
         {
             if (RuntimeServices.EqualityOperator(_actual, expected))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" not to equal ")), (object)((object)(expected))));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " not to equal "), expected));
             }
         }
         else if (!RuntimeServices.EqualityOperator(_actual, expected))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(_actual))), (object)(" to equal ")), (object)((object)(expected))));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", _actual), " to equal "), expected));
         }
         
         return this;
@@ -156,12 +156,12 @@ public class Matcher
         {
             if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", Vector3.Distance((Vector3)position, expected), within)))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))), (object)(" not to have position ")), (object)(expected)), (object)(" but got ")), position));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " not to have position "), expected), " but got "), position));
             }
         }
         else if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", Vector3.Distance((Vector3)position, expected), within)))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))), (object)(" to have position ")), (object)(expected)), (object)(" but got ")), position));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " to have position "), expected), " but got "), position));
         }
         
         return this;
@@ -173,12 +173,12 @@ public class Matcher
         {
             if (RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(_actual, "renderer"), "enabled")))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))))), (object)((object)(" not to be visible"))));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " not to be visible"));
             }
         }
         else if (!RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(_actual, "renderer"), "enabled")))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))))), (object)((object)(" to be visible"))));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " to be visible"));
         }
         
         return this;
@@ -190,12 +190,12 @@ public class Matcher
         {
             if (!RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(_actual, "renderer"), "enabled")))
             {
-                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))))), (object)((object)(" not to be hidden"))));
+                failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " not to be hidden"));
             }
         }
         else if (RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(_actual, "renderer"), "enabled")))
         {
-            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)((object)(RuntimeServices.InvokeBinaryOperator("op_Addition", (object)("expected "), (object)((object)(UnityRuntimeServices.GetProperty(_actual, "name")))))), (object)((object)(" to be hidden"))));
+            failed(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "expected ", UnityRuntimeServices.GetProperty(_actual, "name")), " to be hidden"));
         }
         
         return this;
