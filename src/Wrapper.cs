@@ -14,11 +14,11 @@ public class Wrapper
     
     public virtual float GetAxis(object axis)
     {
-        float value = (float)0;
+        float value = 0f;
         float result;
-        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
+        if (Gunpowder.currentSimulation.Count != 0)
         {
-            object direction = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["direction"];
+            object direction = Gunpowder.currentSimulation["direction"];
             if (RuntimeServices.EqualityOperator(direction, "forward") && RuntimeServices.EqualityOperator(axis, "Vertical"))
             {
                 value = 0.1f;
@@ -54,9 +54,9 @@ public class Wrapper
     public virtual bool GetButton(object buttonName)
     {
         bool result;
-        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
+        if (Gunpowder.currentSimulation.Count != 0)
         {
-            object button = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["button"];
+            object button = Gunpowder.currentSimulation["button"];
             if (RuntimeServices.EqualityOperator(button, buttonName))
             {
                 result = true;
@@ -82,10 +82,10 @@ public class Wrapper
     public virtual object GetKey(object keyName)
     {
         object result;
-        if (((System.Collections.Hashtable)(Gunpowder.currentSimulation)).Count != 0)
+        if (Gunpowder.currentSimulation.Count != 0)
         {
-            object key = ((System.Collections.Hashtable)((Boo.Lang.Hash)(Gunpowder.currentSimulation)))["key"];
-            result = ((RuntimeServices.EqualityOperator(key, keyName)) ? 1 : 0) != 0;
+            object key = Gunpowder.currentSimulation["key"];
+            result = RuntimeServices.EqualityOperator(key, keyName);
         }
         else
         {
